@@ -294,7 +294,7 @@ public class LeaderboardGUI : MonoBehaviour
             {
                 meIndex = Mathf.Clamp(meIndex, 3, lb.Count - 4);
             }
-            list.ScrollToItem(meIndex, 0f);
+            list.ScrollToItem(meIndex - firstDisplayed, 0f);
         }
     }
 

@@ -1,0 +1,6 @@
+public enum ShopTab
+{
+    Coins,
+    Ship,
+    Shop
+}
