@@ -143,7 +143,7 @@ public static class Scene
         gui.transform.Find("MainMenu/Center/Leaderboard").GetComponent<LeaderboardGUI>().leaderboardItem = roots["LeaderboardItem"];
         UIScrollList list = gui.transform.Find("MainMenu/Center/Leaderboard/List").GetComponent<UIScrollList>();
         list.viewableArea = new Vector2(10, 8);
-        list.itemSpacing = 0.1f;
+        list.itemSpacing = 0.2f; // LeaderboardGUI drops rows five spacings past the view: more than half a row, or a row paged in is dropped at once
         gui.GetComponent<GUIController>().goldenFontMaterial = new Material { name = "GoldenFont" };
         roots["Main Camera"].tag = "MainCamera";
         roots["DebugItems"].GetComponent<DebugItems>().useDownloadedFiles = useDownloadedFiles;

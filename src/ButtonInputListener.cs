@@ -211,9 +211,6 @@ public class ButtonInputListener : MonoBehaviour
 		}
 	}
 	
-	/// <summary>
-	/// The Return binding is not cleared by this switch, so an earlier Return handler stays bound.
-	/// </summary>
 	public static void RemoveButtonDelegate(BtnType type)
 	{
 		switch (type)
@@ -242,6 +239,9 @@ public class ButtonInputListener : MonoBehaviour
 				break;
 			case BtnType.Esc:
 				On_Esc_Pressed = null;
+				break;
+			case BtnType.Return:
+				On_Return_Pressed = null;
 				break;
 		}
 	}

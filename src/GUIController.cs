@@ -1041,6 +1041,7 @@ public class GUIController : MonoBehaviour
             ButtonInputListener.RemoveButtonDelegate();
             ButtonInputListener.SetButtonDelegate(Pause, BtnType.B, RESUME);
             ButtonInputListener.SetButtonDelegate(Pause, BtnType.Esc);
+            ButtonInputListener.SetButtonDelegate(Pause, BtnType.Start);
             ButtonInputListener.SetButtonDelegate(Quit, BtnType.A, MENU);
             ButtonInputListener.SetButtonDelegate(DecreaseSensitivity, BtnType.LB, SENSITIVITY);
             ButtonInputListener.SetButtonDelegate(IncreaseSensitivity, BtnType.RB);

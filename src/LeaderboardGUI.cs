@@ -228,7 +228,6 @@ public class LeaderboardGUI : MonoBehaviour
     {
         LeaderboardsController.centeringOnMeEnabled = true;
         RefreshLeaderboard();
-        list.ScrollPosition = 0f;
     }
 
     public void RefreshLeaderboard(bool center_on_me = true)
