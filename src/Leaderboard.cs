@@ -19,7 +19,12 @@ public class Leaderboard
 
     public int Count { get; private set; }
 
-    public int MyScoreIndex { get; private set; } = -1;
+    private int myScoreIndex = -1;
+
+    public int MyScoreIndex
+    {
+        get { return myScoreIndex; }
+    }
 
     public Score ScoreAt(int i)
     {
@@ -50,7 +55,7 @@ public class Leaderboard
         scores.Clear();
         queued.Clear();
         Count = count;
-        MyScoreIndex = myIndex;
+        myScoreIndex = myIndex;
     }
 
     public void Store(int index, Score s)
