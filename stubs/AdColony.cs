@@ -9,15 +9,13 @@ public static class AdColony
 	public delegate void VideoFinishedDelegate(bool adShown);
 	public delegate void V4VCResultDelegate(bool success, string name, int amount);
 
-	public static event AdAvailabilityChangeDelegate OnAdAvailabilityChange;
+	// Configured zones stay available, so availability never changes here.
+	public static event AdAvailabilityChangeDelegate OnAdAvailabilityChange { add { } remove { } }
 	public static event VideoStartedDelegate OnVideoStarted;
 	public static event VideoFinishedDelegate OnVideoFinished;
 	public static event V4VCResultDelegate OnV4VCResult;
 
-	public static string AppVersion { get; private set; }
-	public static string AppId { get; private set; }
 	static List<string> zones = new List<string>();
-	static bool available = true;
 
 	/// <summary>Host: the reward amount each completed V4VC video reports.</summary>
 	public static int RewardAmount = 1;
@@ -26,14 +24,12 @@ public static class AdColony
 
 	public static void Configure(string version, string appId, params string[] zoneIds)
 	{
-		AppVersion = version;
-		AppId = appId;
 		zones = new List<string>(zoneIds);
 	}
 
 	public static bool IsVideoAvailable(string zoneId)
 	{
-		return available && zones.Contains(zoneId);
+		return zones.Contains(zoneId);
 	}
 
 	/// <summary>Plays the zone's video: started, finished (shown), then the V4VC result (success), all at once.</summary>
@@ -52,27 +48,13 @@ public static class AdColony
 		return true;
 	}
 
-	/// <summary>Host: videos become available or not, reported for every configured zone.</summary>
-	public static void SetAvailable(bool isAvailable)
-	{
-		available = isAvailable;
-		foreach (string zone in zones)
-		{
-			if (OnAdAvailabilityChange != null)
-				OnAdAvailabilityChange(isAvailable, zone);
-		}
-	}
-
 	/// <summary>Host: forgets the configuration, the handlers and the count.</summary>
 	public static void Reset()
 	{
-		OnAdAvailabilityChange = null;
 		OnVideoStarted = null;
 		OnVideoFinished = null;
 		OnV4VCResult = null;
-		AppVersion = AppId = null;
 		zones = new List<string>();
-		available = true;
 		RewardAmount = 1;
 		VideosShown = 0;
 	}

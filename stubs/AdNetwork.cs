@@ -4,7 +4,6 @@ using System;
 public static class AdNetwork
 {
     public static int InterstitialsShown { get; private set; }
-    public static bool BannerVisible { get; private set; }
 
     public static event Action<float, float> BannerShown;
     public static event Action BannerHidden;
@@ -18,14 +17,12 @@ public static class AdNetwork
     // Host side: the banner's size as fractions of the screen.
     public static void ShowBanner(float widthFraction, float heightFraction)
     {
-        BannerVisible = true;
         if (BannerShown != null)
             BannerShown(widthFraction, heightFraction);
     }
 
     public static void HideBanner()
     {
-        BannerVisible = false;
         if (BannerHidden != null)
             BannerHidden();
     }
@@ -33,7 +30,6 @@ public static class AdNetwork
     public static void Reset()
     {
         InterstitialsShown = 0;
-        BannerVisible = false;
         BannerShown = null;
         BannerHidden = null;
     }

@@ -1,20 +1,17 @@
-// Stands in for the Flurry analytics plugin: keeps the session settings and a record of the events, printing each.
+// Stands in for the Flurry analytics plugin: keeps the session and a record of the events, printing each.
 using UnityEngine;
 using System.Collections.Generic;
 
 public static class Flurry
 {
-	public static string AppVersion { get; private set; }
-	public static bool CrashReporting { get; private set; }
-	public static int SessionTimeout { get; private set; }
 	public static string SessionId { get; private set; }
 
 	/// <summary>Every event sent, as "NAME" or "NAME {k=v,...}", oldest first.</summary>
 	public static List<string> Events = new List<string>();
 
-	public static void SetAppVersion(string version) { AppVersion = version; }
-	public static void SetCrashReporting(bool enabled) { CrashReporting = enabled; }
-	public static void SetSessionTimeout(int seconds) { SessionTimeout = seconds; }
+	public static void SetAppVersion(string version) { }
+	public static void SetCrashReporting(bool enabled) { }
+	public static void SetSessionTimeout(int seconds) { }
 	public static void StartSession(string apiKey) { SessionId = apiKey; }
 
 	public static void LogEvent(string eventName)
@@ -39,9 +36,7 @@ public static class Flurry
 	/// <summary>Host: no session, no events.</summary>
 	public static void Reset()
 	{
-		AppVersion = SessionId = null;
-		CrashReporting = false;
-		SessionTimeout = 0;
+		SessionId = null;
 		Events = new List<string>();
 	}
 }

@@ -10,12 +10,11 @@ public interface IUIObject
 
 public interface IKeyFocusable
 {
-	string Content { get; }
 }
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, DRAG, RELEASE_OFF }
+	public enum INPUT_EVENT { RELEASE, RELEASE_OFF }
 
 	public INPUT_EVENT evt;
 	public IUIObject targetObj;

@@ -9,7 +9,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float orthographicSize = 5f;
         public bool orthographic;
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main
@@ -31,9 +30,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float length = 1f;
-        public float volume = 1f;
         public bool loop;
-        public bool mute;
         [NonSerialized] bool playing;
         [NonSerialized] double end;
 
@@ -54,7 +51,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static bool pause;
-        public static float volume = 1f;
     }
 
     /// <summary>Plays from Play until Stop; states are made on demand by clip name.</summary>
@@ -68,22 +64,18 @@ namespace UnityEngine
             get
             {
                 if (states == null) states = new Dictionary<string, AnimationState>();
-                if (!states.TryGetValue(clipName, out AnimationState s)) states[clipName] = s = new AnimationState(clipName);
+                if (!states.TryGetValue(clipName, out AnimationState s)) states[clipName] = s = new AnimationState();
                 return s;
             }
         }
         public bool Play() { playing = true; return true; }
-        public bool Play(string clipName) { this[clipName].time = 0; playing = true; return true; }
         public void Stop() { playing = false; }
         public bool isPlaying { get { return playing; } }
     }
 
     public class AnimationState
     {
-        public readonly string name;
         public float speed = 1f;
-        public float time;
-        public AnimationState(string name) { this.name = name; }
     }
 
     public class Renderer : Component
@@ -108,39 +100,28 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
-
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material() { name = "Material"; }
         public Material(Material source)
         {
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
         }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Color GetColor(string propertyName) { return colors.TryGetValue(propertyName, out Color c) ? c : Color.white; }
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-        public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out float f) ? f : 0f; }
-        public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
+        public void SetFloat(string propertyName, float value) { }
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public Vector3 size = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class MeshFilter : Component
     {

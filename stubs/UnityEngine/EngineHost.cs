@@ -24,7 +24,6 @@ namespace UnityEngine
         public static void RunFrame(float frameTime)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = frameTime;
             Time.realtimeSinceStartup += frameTime;
             Time.deltaTime = frameTime * Time.timeScale;
             time += Time.deltaTime;
@@ -70,11 +69,10 @@ namespace UnityEngine
             Gizmos.Lines.Clear();
             Gizmos.color = Color.white;
             JoystickNames = new string[0];
-            Random.rng = new System.Random(1);
         }
 
-        public static void PressKey(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
-        public static void ReleaseKey(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
+        public static void PressKey(KeyCode key) { Input.down.Add(key); }
+        public static void ReleaseKey(KeyCode key) { Input.up.Add(key); }
         public static void ReleaseMouseButton(int button) { Input.mouseUp.Add(button); }
         public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 

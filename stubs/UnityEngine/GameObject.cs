@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { RequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -15,7 +15,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -25,13 +24,11 @@ namespace UnityEngine
             foreach (Type t in components) AddComponent(t);
         }
 
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy
         {
             get { return selfActive && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy); }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -70,12 +67,6 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T t) return t;
             return default(T);
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -100,11 +91,7 @@ namespace UnityEngine
             }
         }
 
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         /// <summary>Calls the method by name on every component that has it (one parameter when value is given,
         /// else the parameterless one); nothing for an inactive object.</summary>
@@ -172,17 +159,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            go.SendMessage(methodName, value, options);
-        }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
@@ -199,7 +179,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Vector3 localEulerAngles { get; set; }
-        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localScale { get; } = Vector3.one;
 
         public Vector3 position
         {
@@ -211,12 +191,9 @@ namespace UnityEngine
             get { return parentT == null ? localEulerAngles : parentT.eulerAngles + localEulerAngles; }
             set { localEulerAngles = parentT == null ? value : value - parentT.eulerAngles; }
         }
-        public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
-        public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
+        public Quaternion rotation { set { eulerAngles = value.eulerAngles; } }
 
         public Transform parent { get { return parentT; } set { SetParent(value); } }
-        public Transform root { get { return parentT == null ? this : parentT.root; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         /// <summary>Re-parents; like the engine, the world position stays unless told otherwise.</summary>
@@ -252,7 +229,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -274,15 +250,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this && c.name == methodName) c.done = true;
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this && c.routine == routine) c.done = true;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this) c.done = true;
         }
     }
 

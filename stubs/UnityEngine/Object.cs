@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public int GetInstanceID() { return id; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -36,18 +35,8 @@ namespace UnityEngine
             if (!EngineHost.doomed.Contains(obj)) EngineHost.doomed.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj) && !(obj is Transform)) EngineHost.Kill(obj); }
-
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in EngineHost.objects.ToArray())
-                if (go.activeInHierarchy) { T c = go.GetComponent<T>(); if (c != null) return c; }
-            return null;
-        }
 
         static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
@@ -134,7 +123,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }

@@ -10,9 +10,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get { return (float)EngineHost.time; } }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
         static float scale = 1f;
@@ -20,7 +18,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            deltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             scale = 1f;
         }
@@ -28,41 +26,33 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2,
-        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
-        JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9
+        Return = 13, Escape = 27,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton4 = 334,
+        JoystickButton5, JoystickButton7 = 337
     }
 
     /// <summary>This frame's input, set by the host (EngineHost) and cleared after each frame.</summary>
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         internal static readonly HashSet<int> mouseUp = new HashSet<int>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
         public static bool GetMouseButtonUp(int button) { return mouseUp.Contains(button); }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static string[] GetJoystickNames() { return (string[])EngineHost.JoystickNames.Clone(); }
 
         internal static void EndFrame() { down.Clear(); up.Clear(); mouseUp.Clear(); axes.Clear(); }
-        internal static void Reset() { EndFrame(); held.Clear(); }
+        internal static void Reset() { EndFrame(); }
     }
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
@@ -79,10 +69,10 @@ namespace UnityEngine
             get
             {
                 return new[] {
-                    new Resolution { width = 800, height = 600, refreshRate = 60 },
-                    new Resolution { width = 1024, height = 768, refreshRate = 60 },
-                    new Resolution { width = 1280, height = 720, refreshRate = 60 },
-                    new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+                    new Resolution { width = 800, height = 600 },
+                    new Resolution { width = 1024, height = 768 },
+                    new Resolution { width = 1280, height = 720 },
+                    new Resolution { width = 1920, height = 1080 } };
             }
         }
 
@@ -95,9 +85,8 @@ namespace UnityEngine
     public static class Application
     {
         static string dataPath;
-        public static bool isEditor { get { return false; } }
 
-        /// <summary>A folder under the temp dir unless the host sets another; created when read.</summary>
+        /// <summary>A folder under the temp dir; created when read.</summary>
         public static string persistentDataPath
         {
             get
@@ -106,7 +95,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
-            set { dataPath = value; }
         }
 
         public static void Quit() { EngineHost.QuitRequested = true; }
@@ -115,11 +103,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message ?? "Null"); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { LogError(exception); }
     }
 
@@ -135,15 +120,12 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
     }
 
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     public static class Resources
@@ -161,10 +143,8 @@ namespace UnityEngine
                 if (file == null) return null;
             }
             byte[] bytes = File.ReadAllBytes(file);
-            return new TextAsset { name = Path.GetFileName(full), bytes = bytes, text = WWW.Decode(bytes) };
+            return new TextAsset { name = Path.GetFileName(full), text = WWW.Decode(bytes) };
         }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-        public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
     }
 
     /// <summary>Fetches file:// and http(s):// URLs in a background task; error is null on success.</summary>
@@ -183,7 +163,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
         public string text { get { return Decode(bytes); } }
@@ -246,7 +225,5 @@ namespace UnityEngine
     public class LocalUser
     {
         public bool authenticated { get { return false; } }
-        public string userName { get { return ""; } }
-        public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
     }
 }
