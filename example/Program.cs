@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Example [--players N] [--downloaded] [commands-file]: builds the scene and runs the commands, one a
+/// Example [--players N] [--downloaded] [--debug] [commands-file]: builds the scene and runs the commands, one a
 /// line, from the file or standard input ('#' starts a comment line). Ends at Application.Quit.
 /// </summary>
 public static class Program
@@ -11,15 +11,16 @@ public static class Program
     public static int Main(string[] args)
     {
         int players = 30;
-        bool downloaded = false;
+        bool downloaded = false, debug = false;
         string file = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--players" && i + 1 < args.Length) players = int.Parse(args[++i]);
             else if (args[i] == "--downloaded") downloaded = true;
+            else if (args[i] == "--debug") debug = true;
             else file = args[i];
         }
-        Start.Build(players, downloaded);
+        Start.Build(players, downloaded, debug);
         TextReader input = file != null ? new StreamReader(file) : Console.In;
         string line;
         while ((line = input.ReadLine()) != null)

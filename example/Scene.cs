@@ -110,7 +110,7 @@ public static class Scene
     static readonly string[] Hidden = { "HUD", "InGameMenu", "LBInfoPanel", "SummaryScreen", "SaveMe", "SettingsPopup",
         "Shop", "QuitConfirmation", "Login", "SpecialOffer", "LBRewadsPanel" };
 
-    public static void Build(bool useDownloadedFiles)
+    public static void Build(bool useDownloadedFiles, bool debug)
     {
         var roots = new Dictionary<string, GameObject>();
         GameObject root = null;
@@ -147,6 +147,7 @@ public static class Scene
         gui.GetComponent<GUIController>().goldenFontMaterial = new Material { name = "GoldenFont" };
         roots["Main Camera"].tag = "MainCamera";
         roots["DebugItems"].GetComponent<DebugItems>().useDownloadedFiles = useDownloadedFiles;
+        roots["DebugItems"].GetComponent<DebugItems>().show = debug;
     }
 
     /// <summary>"A/Position_{01..10}/B" gives ten lines.</summary>

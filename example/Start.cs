@@ -20,7 +20,7 @@ public static class Start
     /// A fresh engine, fresh services and fresh game statics, the seeded server and the scene. Runs no
     /// frame: the first RunFrame (the caller's `frames N`) wakes everything.
     /// </summary>
-    public static void Build(int seededPlayers = 30, bool useDownloadedFiles = false)
+    public static void Build(int seededPlayers = 30, bool useDownloadedFiles = false, bool debug = false)
     {
         EngineHost.Clear();
         AdColony.Reset(); Flurry.Reset(); NativeDialog.Reset(); AdNetwork.Reset();
@@ -29,7 +29,7 @@ public static class Start
         for (int i = 0; i < seededPlayers; i++)
             LeaderboardServer.Seed(Nicks[i % Nicks.Length] + (i < Nicks.Length ? "" : (i / Nicks.Length + 1).ToString()),
                 20 + (i * 37) % 180, i % 3, i % 7 == 3);
-        Scene.Build(useDownloadedFiles);
+        Scene.Build(useDownloadedFiles, debug);
     }
 
     /// <summary>Every static field that is not const or readonly back to default, then the static initializer again.</summary>
@@ -158,6 +158,9 @@ public static class Start
             sb.AppendLine("  [" + panel.name + "]");
             Texts(panel, "", sb);
         }
+        Transform fps = GameObject.Find("DebugItems").transform.Find("FPS");
+        if (fps.gameObject.activeSelf)
+            sb.AppendLine($"fps: {fps.GetComponent<SpriteText>().Text} {fps.GetComponent<SpriteText>().color}");
         Transform pad = GameObject.Find("ButtonInput").transform.Find("PadButtonDesc");
         sb.Append("pad:");
         if (!InView(pad)) sb.Append(" (out of view)");

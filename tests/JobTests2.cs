@@ -165,14 +165,14 @@ public class JobTests2
         Assert.DoesNotContain(flybys(), a => a.isPlaying);
     }
 
-    /// <summary>Job 21: the debug-item FPS label shows the mean of the frame rates, red, yellow or green.</summary>
+    /// <summary>Job 21: the FPS label, a debug item shown with --debug, shows the mean of the frame rates, red, yellow or green.</summary>
     [Fact]
     public void FpsCounterShowsMeanRateAndColour()
     {
         Game.Boot();
+        Assert.False(GameObject.Find("DebugItems").transform.Find("FPS").gameObject.activeSelf);
+        Start.Build(debug: true);
         Transform fps = GameObject.Find("DebugItems").transform.Find("FPS");
-        Assert.False(fps.gameObject.activeSelf);
-        GameObject.Find("DebugItems").GetComponent<DebugItems>().show = true;
         SpriteText label = fps.GetComponent<SpriteText>();
         for (int i = 0; i < 10; i++) EngineHost.RunFrame(0.2f);
         Assert.True(fps.gameObject.activeSelf);
