@@ -1207,17 +1207,17 @@ public class GUIController : MonoBehaviour
             speedText.Color = activeTextColor;
             
 
+            if (subMenuState == SubMenuState.ToFastForYou)
+            {
+                subMenuState = SubMenuState.Main;
+            }
+
             // Rebinds A and Esc only in the plain main menu, so refreshing the speed from the
             // summary screen keeps that screen's bindings.
             if (UserProfile.IsPlayerLogged() && subMenuState == SubMenuState.Main)
             {
                 ButtonInputListener.SetButtonDelegate(Play, BtnType.A, PLAY);
                 ButtonInputListener.SetButtonDelegate(QuitApplication, BtnType.Esc);
-            }
-
-            if (subMenuState == SubMenuState.ToFastForYou)
-            {
-                subMenuState = SubMenuState.Main;
             }
         }
     }

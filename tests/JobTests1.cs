@@ -68,7 +68,7 @@ public class MenuJobTests
         Assert.True(EngineHost.QuitRequested && Steam.IsShutDown);
     }
 
-    // Job 4: a locked speed disables Play, Esc goes back, Faster pulses for an unchosen unlocked speed, first tap sent once.
+    // Job 4: a locked speed disables Play, Esc goes back and A plays again, Faster pulses for an unchosen unlocked speed, first tap sent once.
     [Fact]
     public void StartingSpeedLocksGoesBackPulsesAndReportsFirstTap()
     {
@@ -86,6 +86,8 @@ public class MenuJobTests
         Assert.Equal("120", Speed());
         Assert.True(Get<UIButton>("MainMenu/Center/But_Play").controlIsEnabled && !Game.Shown("MainMenu/Center/LockedPanel"));
         Assert.Single(Flurry.Events.Where(e => e == "FASTER_TAPPED"));
+        Game.Do("press A");
+        Assert.Equal(GameState.InGame, Game.State);
     }
 
     // Job 5: Play spends a ship and starts at the chosen speed with the tutorial first; no ships opens the ships shop.
