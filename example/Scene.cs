@@ -185,12 +185,13 @@ public static class Scene
 
     /// <summary>
     /// An obstacle (or a coin) at the ship's position; the obstacle's mesh is a big triangle around the
-    /// ship's x,y (CollisionDetector tests the mesh in the obstacle's local space).
+    /// ship's x,y (CollisionDetector tests the mesh in the obstacle's local space). Without hit, all of it
+    /// stands 200 to the right, so the trigger fires but the mesh misses: a near pass.
     /// </summary>
-    public static Collider MakeThing(bool obstacle)
+    public static Collider MakeThing(bool obstacle, bool hit = true)
     {
         Transform ship = Camera.main.transform;
-        Vector3 p = ship.position;
+        Vector3 p = ship.position + (hit ? Vector3.zero : Vector3.right * 200);
         GameObject go = new GameObject(obstacle ? "Obstacle" : "Coin");
         go.transform.position = p;
         if (obstacle)

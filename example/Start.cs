@@ -106,8 +106,9 @@ public static class Start
                 Frames(1);
                 break;
             case "crash":
+            case "pass":
             case "coin":
-                Collider thing = Scene.MakeThing(w[0] == "crash");
+                Collider thing = Scene.MakeThing(w[0] != "coin", w[0] != "pass");
                 GameObject.Find("Main Camera").SendMessage("OnTriggerEnter", thing);
                 if (thing) Object.Destroy(thing.gameObject);
                 Frames(1);

@@ -48,6 +48,11 @@ public class CollisionDetector : MonoBehaviour
 
             GameController.instance.OnHitObstacle();
         }
+        else if (collisionSoundManager.gameObject.activeInHierarchy)
+        {
+            // The trigger was entered but the mesh missed: the obstacle has flown by.
+            collisionSoundManager.PlayFlybySound();
+        }
     }
 
     void ProcessCoinCollision(Collider other)

@@ -143,20 +143,20 @@ public class JobTests2
         Assert.Equal(0, speed.localPosition.y);
     }
 
-    /// <summary>Job 20: flyby sounds reuse an idle source or add one; a crash stops them and plays the death sound; a coin its sound.</summary>
+    /// <summary>Job 20: a near pass plays a flyby, reusing an idle source or adding one; a crash stops them and plays the death sound; a coin its sound.</summary>
     [Fact]
     public void CollisionSounds()
     {
         Game.Boot();
         Game.Do("click Play", "wait 1");
         Transform parent = GameObject.Find("Main Camera").transform.Find("SoundParent");
-        CollisionSoundManager sounds = parent.GetComponent<CollisionSoundManager>();
         Func<List<AudioSource>> flybys = () => parent.GetComponentsInChildren<AudioSource>().Where(a => a.name.Contains("ObstacleSound")).ToList();
-        sounds.PlayFlybySound();
-        sounds.PlayFlybySound();
+        Game.Do("pass");
+        Assert.Equal(GameState.InGame, Game.State);
+        Assert.Single(flybys(), a => a.isPlaying);
+        Game.Do("pass");
         Assert.Equal(2, flybys().Count(a => a.isPlaying));
-        Game.Do("wait 2");
-        sounds.PlayFlybySound();
+        Game.Do("wait 2", "pass", "pass");
         Assert.Equal(2, flybys().Count);
         Game.Do("coin");
         Assert.True(parent.Find("CoinSound").audio.isPlaying);
