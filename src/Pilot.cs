@@ -22,6 +22,15 @@ public class Pilot : MonoBehaviour
     /// </summary>
     public float steerScale = 0.05f;
 
+    /// <summary>
+    /// Applies the saved sensitivity to the sliders and the ship; GUIController's Awake has found the
+    /// sliders by now.
+    /// </summary>
+    void Start()
+    {
+        GUIController.GetSavedSensitivity();
+    }
+
     void Update()
     {
         if (!GameController.IsGameRunning())

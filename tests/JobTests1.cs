@@ -144,11 +144,12 @@ public class RunJobTests
         Assert.Equal(1 + 4 * v, Pilot.sensitivity, 3);
     }
 
-    // Job 7: RB/LB in settings and pause and a released slider save the sensitivity; B in settings restores it.
+    // Job 7: boot applies the saved sensitivity; RB/LB in settings and pause and a released slider save the sensitivity; B in settings restores it.
     [Fact]
     public void SensitivityButtonsAndSlidersSaveAndSync()
     {
         Game.Boot();
+        AssertSensitivity(0.5f);
         Game.Do("press X", "press RB");
         AssertSensitivity(0.6f);
         Game.Do("press B");
