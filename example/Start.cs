@@ -117,6 +117,17 @@ public static class Start
                 if (arg == "off") AdNetwork.HideBanner(); else AdNetwork.ShowBanner(1, Num(arg));
                 Frames(1);
                 break;
+            case "scroll":
+                gui.transform.Find("MainMenu/Center/Leaderboard/List").GetComponent<UIScrollList>().ScrollPosition = Num(arg);
+                Frames(1);
+                break;
+            case "offer":
+                GUIController controller = gui.GetComponent<GUIController>();
+                controller.offerType = (SpecialOfferType)Enum.Parse(typeof(SpecialOfferType), arg);
+                controller.inSpecialOffer = true;
+                controller.ShowSpecialOffer();
+                Frames(1);
+                break;
             case "week": LeaderboardServer.CloseWeek(); Frames(1); break;
             case "show": Console.Write(Show()); break;
             default: Console.WriteLine("? unknown command: " + command); break;

@@ -37,8 +37,7 @@ public class JobTests2
         Game.Do("click ToggleMyAndTopScore");
         Assert.Equal("ME", Game.Text("MainMenu/Center/But_MyAndTopScore/Info"));
         Assert.Equal(1, Rank(Rows()[0]));
-        UIScrollList list = Game.Gui("MainMenu/Center/Leaderboard/List").GetComponent<UIScrollList>();
-        for (int i = 0; i < 25; i++) { list.ScrollPosition = 1; Game.Do("frames 1"); }
+        for (int i = 0; i < 25; i++) Game.Do("scroll 1");
         Game.Do("frames 30");
         Assert.True(Rank(Rows()[0]) > 30 && Rank(Rows().Last()) == 61 && Rows().Count <= 20);
         Assert.DoesNotContain(Rows(), r => r.Contains("..."));
@@ -84,10 +83,7 @@ public class JobTests2
         Game.Do("press Esc");
         Assert.False(Game.Shown("SpecialOffer"));
         Assert.DoesNotContain(Flurry.Events, e => e.StartsWith("SPECIAL_OFFER"));
-        GUIController gui = GameObject.Find("GUI").GetComponent<GUIController>();
-        gui.inSpecialOffer = true;
-        gui.offerType = SpecialOfferType.ECoinsPromo;
-        Game.Do("click ShowSpecialOffer", "press Esc");
+        Game.Do("offer ECoinsPromo", "press Esc");
         Assert.Contains("SPECIAL_OFFER {type=coins_offer,action=dismissed}", Flurry.Events);
     }
 
