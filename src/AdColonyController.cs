@@ -40,6 +40,13 @@ public class AdColonyController : MonoBehaviour {
 		AdColony.OnVideoFinished        += OnVideoFinished;
 		AdColony.OnV4VCResult           += OnV4VCResult;
 	}
+
+	void OnDestroy () {
+		AdColony.OnAdAvailabilityChange -= OnAdAvailabilityChange;
+		AdColony.OnVideoStarted         -= OnVideoStarted;
+		AdColony.OnVideoFinished        -= OnVideoFinished;
+		AdColony.OnV4VCResult           -= OnV4VCResult;
+	}
 	
 	// Use this for initialization
 	void Start () {

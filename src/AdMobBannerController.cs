@@ -17,6 +17,12 @@ public class AdMobBannerController : MonoBehaviour
         AdNetwork.BannerHidden += BannerHidden;
     }
 
+    void OnDestroy()
+    {
+        AdNetwork.BannerShown -= BannerShown;
+        AdNetwork.BannerHidden -= BannerHidden;
+    }
+
     private void BannerShown(float width, float height)
     {
         if (OnAdBannerShown != null)

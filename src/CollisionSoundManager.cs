@@ -25,6 +25,11 @@ public class CollisionSoundManager : MonoBehaviour
         CollisionDetector.OnCoinPicked += PlayCoinSound;
 	}
 
+	void OnDestroy()
+	{
+		CollisionDetector.OnCoinPicked -= PlayCoinSound;
+	}
+
 	/// <summary>
 	/// Reuses the first idle flyby source; when all are busy, the pool grows by one new source,
 	/// which starts playing at once.

@@ -457,6 +457,26 @@ public class GUIController : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        GameController.OnGameExited -= MainMenu;
+        GameController.OnGamePaused -= PauseMenu;
+        UserProfile.OnCoinAmountChanged -= RefreshCoinCounters;
+        UserProfile.OnLivesAmountChanged -= RefreshShipCounters;
+        ShopController.OnDisableLivesBought -= DisableLives;
+        ShopController.OnUnlockerBought -= OnUnlockerBought;
+        GameController.OnSaveMeStarted -= OnSaveMeStarted;
+        UserProfile.OnNewSpeedUnlocked -= SpeedUnlocked;
+        GameController.OnGameOver -= SummaryScreen;
+        GameController.OnGameStarted -= ClearUnlockedSpeedInfo;
+        UserProfile.OnNewSpeedUnlocked -= UnlockedSpeedInfo;
+        GameController.OnDeserializationFinished -= HideLoading;
+        AdMobBannerController.OnAdBannerShown -= MoveHud;
+        AdMobBannerController.OnAdBannerHidden -= MoveHud;
+        LeaderboardsController.OnTournamentRewardsDownloaded -= HandleOnTournamentRewardsDownloaded;
+        LeaderboardsController.OnTournamentResultsDownloaded -= HandleOnTournamentResultsDownloaded;
+    }
+
     void InitializeHUD()
     {
         hud = transform.Find("HUD");

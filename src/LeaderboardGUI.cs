@@ -53,6 +53,15 @@ public class LeaderboardGUI : MonoBehaviour
         GameController.OnGameExited += OnGameOver;
     }
 
+    void OnDestroy()
+    {
+        Leaderboard.OnScoresChanged -= OnScoresChanged;
+        Leaderboard.OnMyScoreChanged -= RefreshLeaderboard;
+
+        GameController.OnGameOver -= OnGameOver;
+        GameController.OnGameExited -= OnGameOver;
+    }
+
     public void OnGameOver()
     {
         RefreshLeaderboard(true);

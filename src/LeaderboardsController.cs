@@ -37,6 +37,12 @@ public class LeaderboardsController : MonoBehaviour
         GUIController.OnMainMenuEntered += OnMainMenuEntered;
     }
 
+    void OnDestroy()
+    {
+        GameController.OnGameOver -= OnGameOver;
+        GUIController.OnMainMenuEntered -= OnMainMenuEntered;
+    }
+
     void Start()
     {
         if (UserProfile.IsPlayerLogged())

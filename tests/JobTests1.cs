@@ -228,7 +228,7 @@ public class RunJobTests
         Assert.True(Game.Shown("SummaryScreen") && !Game.Shown("SaveMe"));
     }
 
-    // Job 10: a coin flown through is removed, counted and sounded; coins fade near the camera.
+    // Job 10: a coin flown through is removed, counted and sounded; coins fade near the camera; a destroyed sound manager is let go.
     [Fact]
     public void CoinIsCollectedWithSoundAndFadesNearCamera()
     {
@@ -237,13 +237,16 @@ public class RunJobTests
         Collider coin = Scene.MakeThing(false);
         GameObject.Find("Main Camera").SendMessage("OnTriggerEnter", coin);
         Game.Do("frames 1");
-        Assert.True(coin.gameObject == null);
+        Assert.True(coin == null);
         Assert.Equal(1, UserProfile.GetCoins());
         Assert.True(GameObject.Find("Main Camera/SoundParent/CoinSound").audio.isPlaying);
         Collider near = Scene.MakeThing(false);
         near.transform.position = new Vector3(0, 0, 1.75f);
         Game.Do("frames 2");
         Assert.Equal(0.5f, near.renderer.material.GetColor("_TexColor").a, 3);
+        UnityEngine.Object.Destroy(GameObject.Find("Main Camera/SoundParent"));
+        Assert.DoesNotContain("Error", Game.Log("frames 1", "coin"));
+        Assert.Equal(2, UserProfile.GetCoins());
     }
 
     // Job 11: the summary shows speed, coins, NEW HISCORE with ships refilled and the unlock; Play again / Menu.

@@ -22,7 +22,7 @@ public class JobTests2
         return Game.Log("click Play", "wait 10", "crash", "frames 200");
     }
 
-    /// <summary>Job 14: rows, centring on the player at game over, TOP/ME, scrolling pages rows in and out, idle downloads.</summary>
+    /// <summary>Job 14: rows, centring on the player at game over, TOP/ME, scrolling pages rows in and out, idle downloads; a destroyed list is let go.</summary>
     [Fact]
     public void LeaderboardShowsCentresScrollsAndDownloads()
     {
@@ -45,6 +45,8 @@ public class JobTests2
         Assert.Equal("TOP", Game.Text("MainMenu/Center/But_MyAndTopScore/Info"));
         Game.Do("frames 1");
         Assert.Matches(@"^   +\d+ Pilot1", Rows().Single(r => r.Contains("Pilot1")));
+        UnityEngine.Object.Destroy(Game.Gui("MainMenu/Center/Leaderboard").gameObject);
+        Assert.DoesNotContain("Error", Run());
     }
 
     /// <summary>Job 15: countdown and rewards labels, info panel, last week's results shown once with the reward granted once.</summary>

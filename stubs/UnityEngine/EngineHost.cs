@@ -99,7 +99,7 @@ namespace UnityEngine
             bool now = go.activeInHierarchy;
             if (now && !wasActive && running) AwakeTree(go);
             if (wasActive && !now)
-                foreach (Coroutine c in coroutines) if (!c.owner.gameObject.activeInHierarchy) c.done = true;
+                foreach (Coroutine c in coroutines) if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true;
         }
 
         /// <summary>Destroys now: a GameObject leaves its parent and, with its children and components, is gone.</summary>
@@ -114,6 +114,7 @@ namespace UnityEngine
             }
             else if (o is Component c)
             {
+                Destroyed(c);
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
                 if (c is MonoBehaviour b) behaviours.Remove(b);
@@ -124,6 +125,7 @@ namespace UnityEngine
 
         static void KillTree(GameObject go)
         {
+            foreach (Component c in go.components.ToArray()) Destroyed(c);
             go.destroyed = true;
             objects.Remove(go);
             foreach (Component c in go.components)
@@ -132,6 +134,12 @@ namespace UnityEngine
                 if (c is MonoBehaviour b) behaviours.Remove(b);
             }
             foreach (Transform child in go.transform.children) KillTree(child.gameObject);
+        }
+
+        /// <summary>Like the engine, OnDestroy only for a behaviour that was awoken.</summary>
+        static void Destroyed(Component c)
+        {
+            if (c is MonoBehaviour b && b.awoken && !b.destroyed) Message(b, "OnDestroy");
         }
 
         // ---- coroutines

@@ -156,7 +156,15 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject go;
-        public GameObject gameObject { get { return go; } }
+        /// <summary>Like the engine, a destroyed component throws when it is used.</summary>
+        public GameObject gameObject
+        {
+            get
+            {
+                if (destroyed) throw new MissingReferenceException(GetType().Name + " was used after it was destroyed.");
+                return go;
+            }
+        }
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
 
@@ -251,6 +259,11 @@ namespace UnityEngine
         {
             foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this && c.name == methodName) c.done = true;
         }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class YieldInstruction { }
