@@ -122,6 +122,7 @@ public class DownloadManager : MonoBehaviour
 			Encoding encoding = new UTF8Encoding(true, true);
 			TextReader tr = new StreamReader(xmlPath + ".xml", encoding);
 			xmlString = tr.ReadToEnd();
+			tr.Close();
 			doc.LoadXml(xmlString);
 		}
 		return doc;

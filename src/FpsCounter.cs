@@ -32,8 +32,9 @@ public class FpsCounter : MonoBehaviour
 	{
 		timeleft -= Time.deltaTime;
 		// Scaling by timeScale means the reading drops to 0 while the game is paused at timeScale
-		// 0; a zero deltaTime gives infinity.
-		accum += Time.timeScale / Time.deltaTime;
+		// 0; a paused frame, with a zero deltaTime, adds 0.
+		if (Time.deltaTime > 0)
+			accum += Time.timeScale / Time.deltaTime;
 		++frames;
 
 		// Interval ended - update GUI text and start new interval
