@@ -825,22 +825,20 @@ public class GUIController : MonoBehaviour
 
         sfxOffSign = transform.Find("SettingsPopup/But_Sounds/OffSign").renderer;
         sfxInGame = transform.Find("InGameMenu/WindowUpper/But_Sounds/OffSign").renderer;
-        // The name reads inverted, but the value is true when sound is enabled, and the off signs
-        // show only when it is false.
-        bool dissableSFX = UserProfile.IsSoundEnabled();
-        sfxOffSign.enabled = !dissableSFX;
-        sfxInGame.enabled = !dissableSFX;
-        soundsHolder.SetActive(dissableSFX);
+        bool soundEnabled = UserProfile.IsSoundEnabled();
+        sfxOffSign.enabled = !soundEnabled;
+        sfxInGame.enabled = !soundEnabled;
+        soundsHolder.SetActive(soundEnabled);
 
 
         musicOffSign = transform.Find("SettingsPopup/But_Music/OffSign").renderer;
         musicInGame = transform.Find("InGameMenu/WindowUpper/But_Music/OffSign").renderer;
-        bool dissableMusic = UserProfile.IsMusicEnabled();
+        bool musicEnabled = UserProfile.IsMusicEnabled();
         // Music is muted by disabling the camera's AudioSource instead of stopping the clip, so
         // MusicToggle has to call Play again after re-enabling it.
-        Camera.main.audio.enabled = dissableMusic;
-        musicOffSign.enabled = !dissableMusic;
-        musicInGame.enabled = !dissableMusic;
+        Camera.main.audio.enabled = musicEnabled;
+        musicOffSign.enabled = !musicEnabled;
+        musicInGame.enabled = !musicEnabled;
     }
 
     public void MusicToggle()
@@ -1383,10 +1381,10 @@ public class GUIController : MonoBehaviour
             radioButtonShop.renderer.enabled = false;
             radioButtonShop.collider.enabled = false;
             // swap shop and coin panels
-            Transform coiPanel = transform.Find("Shop/CoinsPanel/Button");
+            Transform coinsPanelButton = transform.Find("Shop/CoinsPanel/Button");
             Transform shopPanelButton = transform.Find("Shop/ShopPanel/Button");
-            Vector3 storedPosition = coiPanel.position;
-            coiPanel.position = shopPanelButton.position;
+            Vector3 storedPosition = coinsPanelButton.position;
+            coinsPanelButton.position = shopPanelButton.position;
             shopPanelButton.position = storedPosition;
         }
     }
@@ -1664,7 +1662,7 @@ public class GUIController : MonoBehaviour
         }
     }
 
-    public string ValidateNick(UITextField field, string text, ref int smth)
+    public string ValidateNick(UITextField field, string text, ref int insertion)
     {
         // Each character outside letters, digits, space, dot, underscore and hash becomes a hash,
         // so the nickname length never changes. OK is enabled from 3 characters.
@@ -1705,8 +1703,8 @@ public class GUIController : MonoBehaviour
         // committed text.
         if (m_comitted)
         {
-            int tmp = 0;
-            field.SetInputText(String.Empty, ref tmp);
+            int insertion = 0;
+            field.SetInputText(String.Empty, ref insertion);
             m_comitted = false;
         }
         if (!m_blinkCarretRunning)
