@@ -43,8 +43,8 @@ public class DownloadManager : MonoBehaviour
 	/// Counts finished downloads, failed ones included, so callbacks fire once all the files have
 	/// been tried.
 	/// </summary>
-	private int i;
-	private static bool download;
+	private int finishedDownloads;
+	private static bool useDownloadedFiles;
 
 	void Start()
 	{
@@ -52,7 +52,7 @@ public class DownloadManager : MonoBehaviour
 		ftpAdress = ftpStandalone;		
 		// Needs a DebugItems object in the scene; its flag decides whether GetXml reads downloaded
 		// files at all.
-		download = GameObject.Find("DebugItems").GetComponent<DebugItems>().useDownloadedFiles;
+		useDownloadedFiles = GameObject.Find("DebugItems").GetComponent<DebugItems>().useDownloadedFiles;
 		foreach (string file in files)
 		{
 			StartCoroutine(DownloadFile(ftpAdress + file));
@@ -74,9 +74,9 @@ public class DownloadManager : MonoBehaviour
             stream.Close();
         }
 
-		i++;
+		finishedDownloads++;
 		// If any callback is added after the last download has finished, it never runs.
-		if (callbacks != null && i == files.Length)
+		if (callbacks != null && finishedDownloads == files.Length)
 		{
 			callbacks();
 		}
@@ -103,8 +103,8 @@ public class DownloadManager : MonoBehaviour
         XmlDocument doc = new XmlDocument();
         // With a null resolver, no external entities or DTDs are fetched while the document loads.
         doc.XmlResolver = null;
-		// if: file doesn't exist OR download == false => load default file from Resources folder
-		if (infoFile == null || !infoFile.Exists || download == false)
+		// if: file doesn't exist OR useDownloadedFiles == false => load default file from Resources folder
+		if (infoFile == null || !infoFile.Exists || useDownloadedFiles == false)
 		{
 			Debug.Log(string.Format("DownloadManager.GetXml(); cannot download {0}.xml file at {1}, loading file from Resources folder", xmlName, xmlPath));
 			TextAsset textasset = Resources.Load("Balance/" + xmlName) as TextAsset;
