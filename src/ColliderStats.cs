@@ -81,15 +81,14 @@ public class ColliderStats : MonoBehaviour
 
     static void RecordSaveMeTimedOut(int saveMeLevel, SaveMeType type)
     {
-        // The two enums are compared as ints; any type other than ITEMS_SAVEME is reported as the
-        // ad currency.
-        string currency = ((int)type == (int)SaveMeType.ITEMS_SAVEME) ? m_inappLit : m_adLit;
+        // Any type other than ITEMS_SAVEME is reported as the ad currency.
+        string currency = (type == SaveMeType.ITEMS_SAVEME) ? m_inappLit : m_adLit;
         RecordGenericSaveMeEvent(saveMeLevel, currency, m_timeoutLit);
     }
 
     static void RecordSaveMeDismissed(int saveMeLevel, SaveMeType type)
     {
-        string currency = ((int)type == (int)SaveMeType.ITEMS_SAVEME) ? m_inappLit : m_adLit;
+        string currency = (type == SaveMeType.ITEMS_SAVEME) ? m_inappLit : m_adLit;
         RecordGenericSaveMeEvent(saveMeLevel, currency, m_dismissedLit);
     }
 
@@ -135,8 +134,7 @@ public class ColliderStats : MonoBehaviour
 
     static void RecordSpecialOfferDismissed(SpecialOfferType offerType)
     {
-        string offerTypeStr = OfferType2String(offerType);
-        RecordGenericSpecialOfferEvent(offerTypeStr, m_dismissedLit);
+        RecordGenericSpecialOfferEvent(OfferType2String(offerType), m_dismissedLit);
     }
 
     public static void RecordSpecialAdOfferUsed()
@@ -146,14 +144,12 @@ public class ColliderStats : MonoBehaviour
 
     public static void RecordSpecialOfferPurchaseFailed(SpecialOfferType offerType)
     {
-        string offerTypeStr = OfferType2String(offerType);
-        RecordGenericSpecialOfferEvent(offerTypeStr, m_failedLit);
+        RecordGenericSpecialOfferEvent(OfferType2String(offerType), m_failedLit);
     }
 
     public static void RecordSpecialOfferPurchaseSucceeded(SpecialOfferType offerType)
     {
-        string offerTypeStr = OfferType2String(offerType);
-        RecordGenericSpecialOfferEvent(offerTypeStr, m_boughtLit);
+        RecordGenericSpecialOfferEvent(OfferType2String(offerType), m_boughtLit);
     }
 
     /// <summary>

@@ -54,8 +54,7 @@ public class FpsCounter : MonoBehaviour
 			{
 				st.color = Color.green;
 			}
-			string format = System.String.Format("{0:F2} FPS", fps);
-			st.Text = format;
+			st.Text = System.String.Format("{0:F2} FPS", fps);
 
 
 			timeleft = updateInterval;

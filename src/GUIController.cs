@@ -573,7 +573,7 @@ public class GUIController : MonoBehaviour
         int saveMeCost = 100000000;
         if (currentSaveMeIndex-1 < GameController.instance.saveMeCosts.Count)
         {
-            saveMeCost = (int)GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
+            saveMeCost = GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
         }
         bool canSaveByCoin = saveMeCost <= UserProfile.GetCoins();
 
@@ -596,7 +596,7 @@ public class GUIController : MonoBehaviour
 
         maxSaveMeLabel.Text = "/" + maxSaveMeIndex;
         // Fraction of the allowed save-mes already used, e.g. 3 of 8 gives 0.375.
-        saveMeProgressBar.Value = (float)currentSaveMeIndex / (float)maxSaveMeIndex;
+        saveMeProgressBar.Value = (float)currentSaveMeIndex / maxSaveMeIndex;
         currentSaveMeLabel.Text = currentSaveMeIndex.ToString();
 
         saveMeButton.controlIsEnabled = true;
@@ -653,7 +653,7 @@ public class GUIController : MonoBehaviour
         bool allowSaveMe = GameController.instance.saveMeCosts.Count > currentSaveMeIndex - 1;
         if (allowSaveMe)
         {
-            int saveMeCost = (int)GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
+            int saveMeCost = GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
             saveMeCoinCost.Text = string.Format("{0}", saveMeCost);
         }
     }
@@ -676,7 +676,7 @@ public class GUIController : MonoBehaviour
             bool allowSaveMe = GameController.instance.saveMeCosts.Count > currentSaveMeIndex - 1;
             if (allowSaveMe)
             {
-                int saveMeCost = (int)GameController.instance.saveMeCosts[currentSaveMeIndex - 1];      
+                int saveMeCost = GameController.instance.saveMeCosts[currentSaveMeIndex - 1];      
                 if (UserProfile.PayCoins(saveMeCost))
                 {
                     StopCoroutine("ProceedSaveMe"); // pause cor
@@ -791,7 +791,7 @@ public class GUIController : MonoBehaviour
         // The pack may reward fewer coins than were missing, or the balance may have changed
         // meanwhile, so if payment still fails the countdown restarts and the player can try
         // again.
-        int saveMeCost = (int)GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
+        int saveMeCost = GameController.instance.saveMeCosts[currentSaveMeIndex - 1];
         if (UserProfile.PayCoins(saveMeCost))
         {
             StopCoroutine("ProceedSaveMe"); // pause cor
@@ -1164,8 +1164,8 @@ public class GUIController : MonoBehaviour
         float displaySpeed = UserProfile.SpeedDisplayValueForIndex(currentSpeedThresholdIndex);
         startingSpeed.Text = string.Format("{0}", (int)displaySpeed);
 
-        btnSlower.controlIsEnabled = currentSpeedThresholdIndex - 1 < UserProfile.MinSpeedIndex() ? false : true;
-        btnFaster.controlIsEnabled = currentSpeedThresholdIndex + 1 > UserProfile.MaxSpeedIndex() ? false : true;
+        btnSlower.controlIsEnabled = currentSpeedThresholdIndex - 1 >= UserProfile.MinSpeedIndex();
+        btnFaster.controlIsEnabled = currentSpeedThresholdIndex + 1 <= UserProfile.MaxSpeedIndex();
 
         // The locked state covers only indices beyond MaxUnlockedSpeedIndex; the index itself is
         // unlocked.

@@ -69,8 +69,7 @@ public class LeaderboardGUI : MonoBehaviour
 
 	void Update()
     {
-        LeaderboardsController leaderboardManager = LeaderboardsController.instance;
-        Leaderboard l = leaderboardManager.Leaderboard;
+        Leaderboard l = LeaderboardsController.instance.Leaderboard;
         list.positionItemsImmediately = true;
 
         // create more items on top, if possible
@@ -246,8 +245,7 @@ public class LeaderboardGUI : MonoBehaviour
         float scroll = list.ScrollPosition;
         list.ClearList(true);
 
-        LeaderboardsController manager = LeaderboardsController.instance;
-        Leaderboard lb = manager.Leaderboard;
+        Leaderboard lb = LeaderboardsController.instance.Leaderboard;
         if (lb.Count == 0)
         {
             // With no scores the list stays empty, and the displayed range keeps its previous
@@ -308,8 +306,7 @@ public class LeaderboardGUI : MonoBehaviour
 
     public void OnScoresChanged(int first_index, int last_index)
     {
-        LeaderboardsController manager = LeaderboardsController.instance;
-        Leaderboard lb = manager.Leaderboard;
+        Leaderboard lb = LeaderboardsController.instance.Leaderboard;
 
         bool need_to_center = false;
 
