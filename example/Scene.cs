@@ -6,7 +6,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Builds the scene of gaps.md part C from a table: "path: Component, Component". A line without indent
+/// Builds the game's scene from a table: "path: Component, Component". A line without indent
 /// names a root object; an indented line is a path below the last root. Objects are made along the path.
 /// </summary>
 public static class Scene

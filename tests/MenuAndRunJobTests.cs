@@ -9,7 +9,7 @@ public class MenuJobTests
     static T Get<T>(string path) where T : Component { return Game.Gui(path).GetComponent<T>(); }
     static string Speed() { return Game.Text("MainMenu/Center/StartingSpeed"); }
 
-    // Job 1: boot reads the downloaded balance, drops the loading screen, shows the menu and the login popup.
+    // Boot reads the downloaded balance, drops the loading screen, shows the menu and the login popup.
     [Fact]
     public void BootShowsMenuCountersAndLoginFromDownloadedBalance()
     {
@@ -26,7 +26,7 @@ public class MenuJobTests
         Assert.Contains("loading file from Resources", Game.Log("frames 30"));
     }
 
-    // Job 2: the nick is cleaned, OK/Return work from 3 characters, then the leaderboards and pad buttons are on.
+    // The nick is cleaned, OK/Return work from 3 characters, then the leaderboards and pad buttons are on.
     [Fact]
     public void LoginSetsCleanedNickFromThreeCharacters()
     {
@@ -46,7 +46,7 @@ public class MenuJobTests
         Assert.Equal(GameState.InGame, Game.State);
     }
 
-    // Job 3: each bound key runs its action, hints show their texts, a pad press brings the hints into view.
+    // Each bound key runs its action, hints show their texts, a pad press brings the hints into view.
     [Fact]
     public void PadButtonsRunBoundActionsAndShowHints()
     {
@@ -68,7 +68,7 @@ public class MenuJobTests
         Assert.True(EngineHost.QuitRequested && Steam.IsShutDown);
     }
 
-    // Job 4: a locked speed disables Play, Esc goes back and A plays again, Faster pulses for an unchosen unlocked speed, first tap sent once.
+    // A locked speed disables Play, Esc goes back and A plays again, Faster pulses for an unchosen unlocked speed, first tap sent once.
     [Fact]
     public void StartingSpeedLocksGoesBackPulsesAndReportsFirstTap()
     {
@@ -90,7 +90,7 @@ public class MenuJobTests
         Assert.Equal(GameState.InGame, Game.State);
     }
 
-    // Job 5: Play spends a ship and starts at the chosen speed with the tutorial first; no ships opens the ships shop.
+    // Play spends a ship and starts at the chosen speed with the tutorial first; no ships opens the ships shop.
     [Fact]
     public void PlaySpendsShipStartsRunOrOpensShipsShop()
     {
@@ -110,7 +110,7 @@ public class MenuJobTests
         Assert.True(Get<UIRadioBtn>("Shop/Radiobuttons/Ships").Value);
     }
 
-    // Job 6: Start/Esc pause and resume with the in-game menu; MENU quits to the main menu.
+    // Start/Esc pause and resume with the in-game menu; MENU quits to the main menu.
     [Fact]
     public void PauseResumesAndQuitsToMenu()
     {
@@ -144,7 +144,7 @@ public class RunJobTests
         Assert.Equal(1 + 4 * v, Pilot.sensitivity, 3);
     }
 
-    // Job 7: boot applies the saved sensitivity; RB/LB in settings and pause and a released slider save the sensitivity; B in settings restores it.
+    // Boot applies the saved sensitivity; RB/LB in settings and pause and a released slider save the sensitivity; B in settings restores it.
     [Fact]
     public void SensitivityButtonsAndSlidersSaveAndSync()
     {
@@ -160,7 +160,7 @@ public class RunJobTests
         AssertSensitivity(0.9f);
     }
 
-    // Job 8: X opens settings; music, sound and fullscreen toggles; OK closes.
+    // X opens settings; music, sound and fullscreen toggles; OK closes.
     [Fact]
     public void SettingsTogglesMusicSoundFullscreen()
     {
@@ -181,7 +181,7 @@ public class RunJobTests
         Assert.False(Game.Shown("SettingsPopup"));
     }
 
-    // Job 9: crash opens save-me; coins resume, every 2nd is an ad, short of coins an unpaid pack restarts the countdown, timeout ends.
+    // Crash opens save-me; coins resume, every 2nd is an ad, short of coins an unpaid pack restarts the countdown, timeout ends.
     [Fact]
     public void CrashSaveMePaysAdsAndUnpaidPackTimesOut()
     {
@@ -209,7 +209,7 @@ public class RunJobTests
         Assert.True(Game.Shown("SummaryScreen") && !Game.Shown("SaveMe"));
     }
 
-    // Job 9: dismissing ends the run; a bought pack pays; after the last allowed save-me a crash ends the run at once.
+    // Dismissing ends the run; a bought pack pays; after the last allowed save-me a crash ends the run at once.
     [Fact]
     public void SaveMeDismissEndsRunAndLastSaveMeEndsAtOnce()
     {
@@ -228,7 +228,7 @@ public class RunJobTests
         Assert.True(Game.Shown("SummaryScreen") && !Game.Shown("SaveMe"));
     }
 
-    // Job 10: a coin flown through is removed, counted and sounded; coins fade near the camera; a destroyed sound manager is let go.
+    // A coin flown through is removed, counted and sounded; coins fade near the camera; a destroyed sound manager is let go.
     [Fact]
     public void CoinIsCollectedWithSoundAndFadesNearCamera()
     {
@@ -249,7 +249,7 @@ public class RunJobTests
         Assert.Equal(2, UserProfile.GetCoins());
     }
 
-    // Job 11: the summary shows speed, coins, NEW HISCORE with ships refilled and the unlock; Play again / Menu.
+    // The summary shows speed, coins, NEW HISCORE with ships refilled and the unlock; Play again / Menu.
     [Fact]
     public void SummaryShowsRunResultsHiscoreAndUnlock()
     {
@@ -271,7 +271,7 @@ public class RunJobTests
         Assert.True(Game.Shown("MainMenu") && !Game.Shown("SummaryScreen"));
     }
 
-    // Job 12: passing the next threshold in a run unlocks it and shows NEW SPEED UNLOCKED.
+    // Passing the next threshold in a run unlocks it and shows NEW SPEED UNLOCKED.
     [Fact]
     public void PassingThresholdUnlocksSpeed()
     {
@@ -287,7 +287,7 @@ public class RunJobTests
         Assert.False(Game.Shown("MainMenu/Center/LockedPanel"));
     }
 
-    // Job 13: shop tabs, free coins and ships after alert and ad, unpaid purchases grant nothing.
+    // Shop tabs, free coins and ships after alert and ad, unpaid purchases grant nothing.
     [Fact]
     public void ShopTabsFreeRewardsAndUnpaidPurchases()
     {

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class JobTests2
+public class ServiceAndHelperJobTests
 {
     static List<string> Rows()
     {
@@ -22,7 +22,7 @@ public class JobTests2
         return Game.Log("click Play", "wait 10", "crash", "frames 200");
     }
 
-    /// <summary>Job 14: rows, centring on the player at game over, TOP/ME, scrolling pages rows in and out, idle downloads; a destroyed list is let go.</summary>
+    /// <summary>Rows, centring on the player at game over, TOP/ME, scrolling pages rows in and out, idle downloads; a destroyed list is let go.</summary>
     [Fact]
     public void LeaderboardShowsCentresScrollsAndDownloads()
     {
@@ -49,7 +49,7 @@ public class JobTests2
         Assert.DoesNotContain("Error", Run());
     }
 
-    /// <summary>Job 15: countdown and rewards labels, info panel, last week's results shown once with the reward granted once.</summary>
+    /// <summary>Countdown and rewards labels, info panel, last week's results shown once with the reward granted once.</summary>
     [Fact]
     public void TournamentLabelsAndLastWeekResults()
     {
@@ -74,7 +74,7 @@ public class JobTests2
         Assert.Equal(coins + 200, UserProfile.GetCoins());
     }
 
-    /// <summary>Job 16: the special offer shows the nick; dismissing a set offer is sent to analytics.</summary>
+    /// <summary>The special offer shows the nick; dismissing a set offer is sent to analytics.</summary>
     [Fact]
     public void SpecialOfferShowsNickAndReportsDismissal()
     {
@@ -89,7 +89,7 @@ public class JobTests2
         Assert.Contains("SPECIAL_OFFER {type=coins_offer,action=dismissed}", Flurry.Events);
     }
 
-    /// <summary>Job 17: Esc asks, B cancels (Return no longer quits), A shuts Steam down and quits.</summary>
+    /// <summary>Esc asks, B cancels (Return no longer quits), A shuts Steam down and quits.</summary>
     [Fact]
     public void QuitAsksCancelsAndQuits()
     {
@@ -104,7 +104,7 @@ public class JobTests2
         Assert.True(Steam.IsShutDown && EngineHost.QuitRequested);
     }
 
-    /// <summary>Job 18: the session starts; save-me outcomes and the first Faster tap are sent.</summary>
+    /// <summary>The session starts; save-me outcomes and the first Faster tap are sent.</summary>
     [Fact]
     public void AnalyticsSessionSaveMeAndFaster()
     {
@@ -118,7 +118,7 @@ public class JobTests2
             "SAVE_ME {level=1,currency=inapp,action=used}", "SAVE_ME {level=2,currency=ad,action=timed_out}" }, Flurry.Events);
     }
 
-    /// <summary>Job 19: an ad's reward with audio paused meanwhile, the menu's interstitial, the HUD above a banner.</summary>
+    /// <summary>An ad's reward with audio paused meanwhile, the menu's interstitial, the HUD above a banner.</summary>
     [Fact]
     public void AdsRewardPauseAudioInterstitialAndBanner()
     {
@@ -141,7 +141,7 @@ public class JobTests2
         Assert.Equal(0, speed.localPosition.y);
     }
 
-    /// <summary>Job 20: a near pass plays a flyby, reusing an idle source or adding one; a crash stops them and plays the death sound; a coin its sound.</summary>
+    /// <summary>A near pass plays a flyby, reusing an idle source or adding one; a crash stops them and plays the death sound; a coin its sound.</summary>
     [Fact]
     public void CollisionSounds()
     {
@@ -163,7 +163,7 @@ public class JobTests2
         Assert.DoesNotContain(flybys(), a => a.isPlaying);
     }
 
-    /// <summary>Job 21: the FPS label, a debug item shown with --debug, shows the mean of the frame rates, red, yellow or green.</summary>
+    /// <summary>The FPS label, a debug item shown with --debug, shows the mean of the frame rates, red, yellow or green.</summary>
     [Fact]
     public void FpsCounterShowsMeanRateAndColour()
     {
@@ -182,7 +182,7 @@ public class JobTests2
         Assert.Equal(Color.green, label.color);
     }
 
-    /// <summary>Job 22: an animated colour is copied to the text, or to a button, when it changes.</summary>
+    /// <summary>An animated colour is copied to the text, or to a button, when it changes.</summary>
     [Fact]
     public void ColorAnimationHelperCopiesChangedColour()
     {
@@ -203,7 +203,7 @@ public class JobTests2
         Assert.Equal(Color.green, text.Color);
     }
 
-    /// <summary>Job 23: CrossHair draws three magenta lines through its position.</summary>
+    /// <summary>CrossHair draws three magenta lines through its position.</summary>
     [Fact]
     public void CrossHairDrawsThreeMagentaLines()
     {
@@ -218,7 +218,7 @@ public class JobTests2
         Assert.Equal(3, Gizmos.Lines.Select(l => l.to - l.from).Distinct().Count());
     }
 
-    /// <summary>Job 24: a too wide or too tall window is cut back; the cursor hides in a run and shows in menus.</summary>
+    /// <summary>A too wide or too tall window is cut back; the cursor hides in a run and shows in menus.</summary>
     [Fact]
     public void WindowShapeAndCursor()
     {
@@ -237,7 +237,7 @@ public class JobTests2
         Assert.True(Screen.showCursor && Game.Shown("MainMenu"));
     }
 
-    /// <summary>Job 25: not signed in, the settings' achievements and leaderboards buttons are off; the sign-in button is removed.</summary>
+    /// <summary>Not signed in, the settings' achievements and leaderboards buttons are off; the sign-in button is removed.</summary>
     [Fact]
     public void SignInButtonsFollowSignIn()
     {
@@ -249,7 +249,7 @@ public class JobTests2
         Assert.Null(Game.Gui("SettingsPopup/But_SignIn"));
     }
 
-    /// <summary>Job 26: Replay and ReplayHUB reach the replay service.</summary>
+    /// <summary>Replay and ReplayHUB reach the replay service.</summary>
     [Fact]
     public void ReplayButtonsReachService()
     {
